@@ -18,7 +18,7 @@ namespace MIDENO.Business.Data
                 string sqlCmd = "";
                 sqlCmd = "select s.userID, s.sessionID, a.actionDate, a.module, a.New_Detail, a.Old_Detail, a.action from dbo.MIDENO_SessionLog as s, dbo.MIDENO_AuditLog as a where s.sessionID = a.sessionID and s.sessionID = '" + SqlLiteral.Escape(auditLog.SessionID) + "' ";
                 if (auditLog.UserID != "")
-                    sqlCmd += " AND a.userID = '" + SqlLiteral.Escape(auditLog.UserID) + "'";
+                    sqlCmd += " AND s.userID = '" + SqlLiteral.Escape(auditLog.UserID) + "'";
 
                 DataSet search = DACmgt.RetrieveDataSet(sqlCmd, "mideno");
                 return search;

@@ -1,5 +1,9 @@
+using System;
 using System.Data;
 using System.Data.Common;
+using System.IO;
+using System.Web;
+using System.Web.SessionState;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Xunit;
 
@@ -8,7 +12,8 @@ using Xunit;
 namespace MIDENO.Business.Data.Tests
 {
     /// <summary>
-    /// Runs the tests' own set-up and read-back SQL on the "mideno" database.
+    /// Runs the tests' own set-up and read-back SQL on the "mideno" database, and plays the web
+    /// page that puts the logged-in user into the session.
     /// </summary>
     internal static class Db
     {
@@ -28,6 +33,24 @@ namespace MIDENO.Business.Data.Tests
             {
                 return db.ExecuteDataSet(command).Tables[0];
             }
+        }
+
+        public static object Value(string sql)
+        {
+            DataTable table = Query(sql);
+            return table.Rows.Count == 0 ? null : table.Rows[0][0];
+        }
+
+        public static void LogIn(string groupId, string loginId, string page)
+        {
+            // Mono's System.Web reads the settings of a request through the application's paths.
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            HttpContext context = new HttpContext(new HttpRequest("", "http://localhost/" + page, ""), new HttpResponse(new StringWriter()));
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("session-1", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            context.Session["GroupID"] = groupId;
+            context.Session["LoginID"] = loginId;
+            HttpContext.Current = context;
         }
     }
 }
