@@ -17,7 +17,7 @@ namespace Common.Business.Components
 
         public static void LogToFile(string file, Exception ex, string sql)
         {
-            LogException(file, ConfigurationManager.AppSettings["errLogPath"], ex);
+            LogToFile(file, ex);
             LogErrorLine(file, ConfigurationManager.AppSettings["errLogPath"], sql);
         }
 
