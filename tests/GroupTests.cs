@@ -1,4 +1,6 @@
+using System;
 using System.Data;
+using System.Linq;
 using Business.Entities;
 using Xunit;
 
@@ -14,13 +16,13 @@ namespace MIDENO.Business.Data.Tests
                 + "INSERT INTO MIDENO_User(uid, userid, groupid, status) VALUES (5, 'ali', 2, 2)");
         }
 
-        private static DataSet Rights(params int[] modidReadWrite)
+        private static DataSet Rights(params object[] modidReadWrite)
         {
             DataTable table = new DataTable();
-            table.Columns.Add("GroupID");
-            table.Columns.Add("ModID");
-            table.Columns.Add("ReadFlag");
-            table.Columns.Add("WriteFlag");
+            table.Columns.Add("GroupID", typeof(int));
+            table.Columns.Add("ModID", typeof(int));
+            table.Columns.Add("ReadFlag", typeof(bool));
+            table.Columns.Add("WriteFlag", typeof(bool));
             for (int i = 0; i < modidReadWrite.Length; i += 3)
             {
                 table.Rows.Add(2, modidReadWrite[i], modidReadWrite[i + 1], modidReadWrite[i + 2]);
@@ -34,7 +36,7 @@ namespace MIDENO.Business.Data.Tests
         public void ListsAndFindsGroups()
         {
             MIDENO_GroupDAC dac = new MIDENO_GroupDAC();
-            new MIDENO_GroupModuleMatrixDAC().CreateNew(Rights(1, 1, 1, 3, 1, 0));
+            new MIDENO_GroupModuleMatrixDAC().CreateNew(Rights(1, true, true, 3, true, false));
 
             Assert.Equal(3, dac.GetAll().Tables[0].Rows.Count);
             DataTable manager = dac.GetAll("2").Tables[0];
@@ -58,9 +60,10 @@ namespace MIDENO.Business.Data.Tests
         public void StoresModuleRightsAndBuildsTheMenus()
         {
             MIDENO_GroupModuleMatrixDAC dac = new MIDENO_GroupModuleMatrixDAC();
-            Assert.True(dac.CreateNew(Rights(1, 1, 0, 3, 0, 0)));
-            Assert.True(dac.CreateNew(Rights(1, 1, 1, 3, 0, 0)));
-            Assert.Equal(2, Db.Query("SELECT * FROM MIDENO_GroupModuleMatrix").Rows.Count);
+            Assert.True(dac.CreateNew(Rights(1, true, false, 3, false, false)));
+            Assert.True(dac.CreateNew(Rights(1, true, true, 3, true, false)));
+            DataTable stored = Db.Query("SELECT modid, readflag, writeflag FROM MIDENO_GroupModuleMatrix ORDER BY modid");
+            Assert.Equal("1 1 1,3 1 0", string.Join(",", stored.Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray.Select(Convert.ToInt32)))));
 
             Db.LogIn("2", "5", "Default.aspx");
             DataSet all = dac.GetAllWithRelation();
@@ -69,15 +72,14 @@ namespace MIDENO.Business.Data.Tests
             Assert.Contains("<generalmodules>", all.GetXml());
 
             DataTable menu = dac.GetAll("5").Tables["generalmodule"];
-            Assert.Equal("Broadcast,New Broadcast", menu.Rows[0]["moduleName"] + "," + menu.Rows[1]["moduleName"]);
-            Assert.Equal(2, menu.Rows.Count);
+            Assert.Equal("Broadcast,New Broadcast,Report,MO Report", string.Join(",", menu.Rows.Cast<DataRow>().Select(r => r["moduleName"])));
         }
 
         [Fact]
         public void GrantsThePageOfTheCurrentRequestItsModulesRights()
         {
             MIDENO_GroupModuleMatrixDAC dac = new MIDENO_GroupModuleMatrixDAC();
-            dac.CreateNew(Rights(1, 1, 0, 3, 1, 1));
+            dac.CreateNew(Rights(1, true, false, 3, true, true));
             bool read, write;
 
             Db.LogIn("2", "5", "Broadcast.aspx");

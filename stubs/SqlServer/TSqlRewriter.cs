@@ -269,9 +269,15 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// DateTime.Now as the invariant culture prints it becomes the text that MariaDB reads.
+        /// 'True' and 'False', exactly as .NET prints a bool, become 1 and 0, as SQL Server
+        /// converts them for a bit column.
         /// </summary>
         private static string Literal(string literal)
         {
+            if (literal == "'True'" || literal == "'False'")
+            {
+                return literal == "'True'" ? "1" : "0";
+            }
             DateTime date;
             if (literal.Length > 1 && DateTime.TryParseExact(literal.Substring(1, literal.Length - 2), DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
             {
