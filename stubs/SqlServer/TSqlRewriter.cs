@@ -268,7 +268,7 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// DateTime.Now as the invariant culture prints it becomes the text that MariaDB reads.
+        /// DateTime.Now as the invariant or en-US culture prints it becomes the text that MariaDB reads.
         /// 'True' and 'False', exactly as .NET prints a bool, become 1 and 0, as SQL Server
         /// converts them for a bit column.
         /// </summary>
