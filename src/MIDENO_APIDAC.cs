@@ -121,11 +121,13 @@ namespace MIDENO.Business.Data
             {
                 if (apiParam.MTmsg != "")
                 {
-                    strCmd = SQLKey + " insert into MIDENO_MTLog_Daily(keyid, shortcode,msisdn,telcoid,MTMsg,MTDate,MTPrice,MTID,Status,MOID,FSMOID) values('" + apiParam.KeyID + "','" + SqlLiteral.Escape(apiParam.Shortcode) + "',EncryptByKey(Key_GUID('PasswordFieldSymmetricKey'),'" + SqlLiteral.Escape(apiParam.Msisdn) + "'),'" + SqlLiteral.Escape(apiParam.TelcoID) + "','" + SqlLiteral.Escape(apiParam.MTmsg) + "',  getdate(),'" + SqlLiteral.Escape(apiParam.MTPrice) + "','" + SqlLiteral.Escape(apiParam.MTID) + "','" + SqlLiteral.Escape(apiParam.MTStatus) + "','" + SqlLiteral.Escape(apiParam.MOID) + "','" + SqlLiteral.Escape(apiParam.FSMOID) + "')";
+                    strCmd = " insert into MIDENO_MTLog_Daily(keyid, shortcode,msisdn,telcoid,MTMsg,MTDate,MTPrice,MTID,Status,MOID,FSMOID) values('" + apiParam.KeyID + "','" + SqlLiteral.Escape(apiParam.Shortcode) + "',EncryptByKey(Key_GUID('PasswordFieldSymmetricKey'),'" + SqlLiteral.Escape(apiParam.Msisdn) + "'),'" + SqlLiteral.Escape(apiParam.TelcoID) + "','" + SqlLiteral.Escape(apiParam.MTmsg) + "',  getdate(),'" + SqlLiteral.Escape(apiParam.MTPrice) + "','" + SqlLiteral.Escape(apiParam.MTID) + "','" + SqlLiteral.Escape(apiParam.MTStatus) + "','" + SqlLiteral.Escape(apiParam.MOID) + "','" + SqlLiteral.Escape(apiParam.FSMOID) + "')";
                     string qServer = System.Configuration.ConfigurationManager.AppSettings.Get("sqlPath");
-                    string queueMessage = strCmd;
-                    System.Messaging.MessageQueue queue = new System.Messaging.MessageQueue(qServer);
-                    queue.Send(queueMessage, "MIDENO_INSERT");
+                    string queueMessage = SQLKey + strCmd;
+                    using (System.Messaging.MessageQueue queue = new System.Messaging.MessageQueue(qServer))
+                    {
+                        queue.Send(queueMessage, "MIDENO_INSERT");
+                    }
 
                     rStatus = true;
                 }
@@ -137,7 +139,7 @@ namespace MIDENO.Business.Data
             }
             catch (Exception ex)
             {
-                CommonLogger.LogErrorLine("MIDENO_APIDAC_SQL.txt", logPath, strCmd);
+                CommonLogger.LogErrorLine("MIDENO_APIDAC_SQL.txt", logPath, strCmd.Replace("'" + SqlLiteral.Escape(apiParam.Msisdn) + "'", "'***'"));
                 CommonLogger.LogException("MIDENO_APIDAC.txt", logPath, ex);
             }
             return rStatus;

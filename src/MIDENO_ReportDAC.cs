@@ -56,7 +56,7 @@ namespace MIDENO.Business.Data
                 }
                 else
                 {
-                    condition = " where c.Country = '" + Escape(detail.Country) + "' and a.Shortcode = " + Number(detail.Shortcode);
+                    condition = " where c.Country = '" + Escape(detail.Country) + "' and a.Shortcode = -1";
                 }
                 
                 sql = "select distinct a.keyword from dbo.MIDENO_Keyword a WITH (NOLOCK) LEFT JOIN MIDENO_Shortcode c WITH (NOLOCK) ON a.Shortcode = c.Shortcode " + condition;

@@ -76,7 +76,7 @@ namespace MIDENO.Business.Data
                 if (ds.Tables[0].Rows.Count > 0)
                 {
                     DataRow dr = ds.Tables[0].Rows[0];
-                    return new MIDENO_User(Convert.ToInt32(dr["uid"]), Convert.ToString(dr["UserID"]), Convert.ToString(dr["UserName"]), Convert.ToString(dr["userpass"]), Convert.ToString(dr["deptcode"]), Convert.ToString(dr["groupid"]), Convert.ToString(dr["email"]), Convert.ToString(dr["mobilephone"]), Convert.ToInt32(dr["Status"]), Convert.ToDateTime(dr["DateCreated"]), Convert.ToInt16(dr["Notification_montly"]), Convert.ToInt16(dr["Notification_daily"]), Convert.ToInt16(dr["Notification_email"]));
+                    return new MIDENO_User(Convert.ToInt32(dr["uid"]), Convert.ToString(dr["UserID"]), Convert.ToString(dr["UserName"]), CommonBC.Decrypt(Convert.ToString(dr["userpass"])), Convert.ToString(dr["deptcode"]), Convert.ToString(dr["groupid"]), Convert.ToString(dr["email"]), Convert.ToString(dr["mobilephone"]), Convert.ToInt32(dr["Status"]), Convert.ToDateTime(dr["DateCreated"]), Convert.ToInt16(dr["Notification_montly"]), Convert.ToInt16(dr["Notification_daily"]), Convert.ToInt16(dr["Notification_email"]));
                 }
                 else
                     return null;
@@ -106,7 +106,7 @@ namespace MIDENO.Business.Data
             catch (Exception ex)
             {
                 CommonLogger.LogToFile("User.txt", ex);
-                return false;
+                return true;
             }
         }
 

@@ -1,4 +1,6 @@
 using System;
+using System.Configuration;
+using System.IO;
 using System.Messaging;
 using Business.Entities;
 using Xunit;
@@ -62,6 +64,25 @@ namespace MIDENO.Business.Data.Tests
             Assert.Contains("'Welcome'", sql);
             Assert.Contains("'60123456789'", sql);
             Assert.Throws<MessageQueueException>(() => queue.Receive(TimeSpan.FromSeconds(1)));
+
+            // With the queue out of reach, the failed insert is logged without the key and the number.
+            string config = Path.Combine(Path.GetTempPath(), "mideno-unreachable-queue.config");
+            File.WriteAllText(config, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile).Replace(ConfigurationManager.AppSettings["sqlPath"], @"nohost\private$\mideno_insert"));
+            string log = Path.Combine(ConfigurationManager.AppSettings["errLogPath"], "MIDENO_APIDAC_SQL.txt");
+            File.Delete(log);
+            AppDomain domain = AppDomain.CreateDomain("unreachable queue", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            domain.DoCallBack(QueueWelcome);
+            Assert.False((bool)domain.GetData("queued"));
+            AppDomain.Unload(domain);
+            string logged = File.ReadAllText(log);
+            Assert.Contains("insert into MIDENO_MTLog_Daily", logged);
+            Assert.DoesNotContain("60123456789", logged);
+            Assert.DoesNotContain("OPEN SYMMETRIC KEY", logged);
+        }
+
+        private static void QueueWelcome()
+        {
+            AppDomain.CurrentDomain.SetData("queued", new MIDENO_APIDAC().insertMTlog(new APIparam { KeyID = 7, Shortcode = "32665", Msisdn = "60123456789", TelcoID = "1", MTmsg = "Welcome", MOID = "mo-1" }));
         }
     }
 }

@@ -16,6 +16,7 @@ namespace MIDENO.Business.Data.Tests
             MIDENO_ReportDAC dac = new MIDENO_ReportDAC();
 
             Assert.Equal(2, dac.Report_genMOKeywordList(new MIDENO_Report { Shortcode = "", DeptCode = "HR", Country = "All" }).Rows.Count);
+            Assert.Empty(dac.Report_genMOKeywordList(new MIDENO_Report { Shortcode = "", DeptCode = "-1", Country = "ALL" }).Rows);
             Assert.Equal("STOP", dac.Report_genMOKeywordList(new MIDENO_Report { Shortcode = "32665", DeptCode = "HR", Country = "MY" }).Rows[0][0]);
             Assert.Equal(2, dac.Report_genKeywordList(new MIDENO_Report { Shortcode = "32665", DeptCode = "-1", Country = "MY" }).Rows.Count);
             Assert.Empty(dac.Report_genKeywordList(new MIDENO_Report { Shortcode = "", DeptCode = "-1", Country = "" }).Rows);

@@ -32,16 +32,18 @@ namespace MIDENO.Business.Data.Tests
             Assert.Equal(id + " pa'ss IT 3 4 1 0 1", user.UID + " " + user.UserPass + " " + user.DeptCode + " " + user.GroupID + " " + user.Status + " " + user.Notification_montly + " " + user.Notification_daily + " " + user.Notification_email);
             Assert.Null(dac.Find("ali", ""));
             Assert.Equal("Ali", dac.FindByUID(id.ToString(), "").UserID);
-            Assert.NotEqual("pa'ss", dac.Find(id.ToString()).UserPass);
 
             Db.Run("INSERT INTO UserLogon(SessionID, UserID) VALUES ('s1', '" + id + "')");
+            user = dac.Find(id.ToString());
             user.UserName = "Ali Baba";
             user.Status = 2;
             Assert.True(dac.Update(user));
             Assert.Null(Db.Value("SELECT SessionID FROM UserLogon"));
+            MIDENO_User saved = dac.FindByUID(id.ToString(), "");
+            Assert.Equal("Ali Baba pa'ss 2", saved.UserName + " " + saved.UserPass + " " + saved.Status);
             user.UserPass = "new";
             Assert.True(dac.UpdatePassword(user));
-            MIDENO_User saved = dac.FindByUID(id.ToString(), "");
+            saved = dac.FindByUID(id.ToString(), "");
             Assert.Equal("Ali Baba new 2", saved.UserName + " " + saved.UserPass + " " + saved.Status);
 
             Assert.True(dac.Delete(id + "," + Create("Abu", "IT", "3")));
