@@ -127,9 +127,9 @@ namespace MIDENO.Business.Data
 
             try
             {
-                Database dbOjb = DatabaseFactory.CreateDatabase("mideno");
-                using (DbCommand dbCommand = dbOjb.GetSqlStringCommand(sql))
-                    return Convert.ToInt32(dbOjb.ExecuteScalar(dbCommand));
+                Database db = DatabaseFactory.CreateDatabase("mideno");
+                using (DbCommand dbCommand = db.GetSqlStringCommand(sql))
+                    return Convert.ToInt32(db.ExecuteScalar(dbCommand));
 
             }
             catch (Exception ex)
@@ -203,9 +203,9 @@ namespace MIDENO.Business.Data
             sql = SQLKey + "UPDATE MIDENO_BulkLog_Daily SET mtid=" + param.MTID + ", status='" + Escape(param.Status) + "' WHERE id=" + bulkID;
             try
             {
-                Database dbOjb = DatabaseFactory.CreateDatabase("mideno");
-                using (DbCommand dbCommand = dbOjb.GetSqlStringCommand(sql))
-                    dbOjb.ExecuteNonQuery(dbCommand);
+                Database db = DatabaseFactory.CreateDatabase("mideno");
+                using (DbCommand dbCommand = db.GetSqlStringCommand(sql))
+                    db.ExecuteNonQuery(dbCommand);
             }
             catch (Exception ex)
             {
@@ -248,10 +248,10 @@ namespace MIDENO.Business.Data
             {
                 SQL = "select userid from dbo.MIDENO_API_Info where username='" + Escape(username) + "' and userpass='" + Escape(pass) + "'";
 
-                Database dbOjb = DatabaseFactory.CreateDatabase("mideno");
-                using (DbCommand dbCommand = dbOjb.GetSqlStringCommand(SQL))
+                Database db = DatabaseFactory.CreateDatabase("mideno");
+                using (DbCommand dbCommand = db.GetSqlStringCommand(SQL))
                 {
-                    int userid = Convert.ToInt32(dbOjb.ExecuteScalar(dbCommand));
+                    int userid = Convert.ToInt32(db.ExecuteScalar(dbCommand));
                     return userid > 0;
 
                 }
