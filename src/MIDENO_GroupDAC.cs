@@ -67,14 +67,13 @@ namespace MIDENO.Business.Data
         }
 
         /// <summary>
-        /// The argument is matched against groupid. Null comes back both when no group matches and
-        /// on error.
+        /// Null comes back both when no group matches and on error.
         /// </summary>
-        public MIDENO_Group Find(string uid)
+        public MIDENO_Group Find(string groupid)
         {
             try
             {
-                string query = "  select * from mideno_group where groupid = '" + SqlText(uid) + "'";
+                string query = "  select * from mideno_group where groupid = '" + SqlText(groupid) + "'";
                 
                 DataSet ds = DACmgt.RetrieveDataSet(query, "mideno");
 

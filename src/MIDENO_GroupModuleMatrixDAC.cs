@@ -16,7 +16,6 @@ namespace MIDENO.Business.Data
         {
             string delete = "";
             string insert = "";
-            bool out1;
 
             try
             {
@@ -28,8 +27,7 @@ namespace MIDENO.Business.Data
 
                 // The delete runs ahead of the inserts in one batch, so old rows are removed
                 // before the new ones are written.
-                out1 = DACmgt.ExecuteNonQuery(delete + insert, "mideno");
-                return out1;
+                return DACmgt.ExecuteNonQuery(delete + insert, "mideno");
             }
             catch (Exception ex)
             {
