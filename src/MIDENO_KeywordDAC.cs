@@ -115,24 +115,24 @@ namespace MIDENO.Business.Data
 
             try
             {
-                string sqlUnAssignedKeyword = "select distinct keyword from dbo.MIDENO_Keyword where status=1 and shortcode = " + Number(detail.ShortCode);
-                string strUnAssignedKeyword = string.Empty;
-                DataTable dtUnAssignedKeyword = DACmgt.RetrieveDataRecords(sqlUnAssignedKeyword, "mideno");
+                string sqlActiveKeyword = "select distinct keyword from dbo.MIDENO_Keyword where status=1 and shortcode = " + Number(detail.ShortCode);
+                string strActiveKeyword = string.Empty;
+                DataTable dtActiveKeyword = DACmgt.RetrieveDataRecords(sqlActiveKeyword, "mideno");
 
-                if (dtUnAssignedKeyword.Rows.Count != 0)
+                if (dtActiveKeyword.Rows.Count != 0)
                 {
-                    foreach (DataRow dr in dtUnAssignedKeyword.Rows)
+                    foreach (DataRow dr in dtActiveKeyword.Rows)
                     {
-                        strUnAssignedKeyword += "'" + Escape(dr[0].ToString()) + "',";
+                        strActiveKeyword += "'" + Escape(dr[0].ToString()) + "',";
                     }
 
-                    strUnAssignedKeyword = strUnAssignedKeyword.TrimEnd(',');
+                    strActiveKeyword = strActiveKeyword.TrimEnd(',');
                 }
                 else
                 {
-                    strUnAssignedKeyword = "''";
+                    strActiveKeyword = "''";
                 }
-                sql = "select a.keyword from KeywordCode a WITH (NOLOCK) LEFT OUTER JOIN KeywordCode b WITH (NOLOCK) ON a.ShortCode = b.ShortCode AND a.Keyword = b.Keyword AND b.Keyword IN (" + strUnAssignedKeyword + ") WHERE a.ShortCode = " + Number(detail.ShortCode) + " AND b.Keyword IS NULL";
+                sql = "select a.keyword from KeywordCode a WITH (NOLOCK) LEFT OUTER JOIN KeywordCode b WITH (NOLOCK) ON a.ShortCode = b.ShortCode AND a.Keyword = b.Keyword AND b.Keyword IN (" + strActiveKeyword + ") WHERE a.ShortCode = " + Number(detail.ShortCode) + " AND b.Keyword IS NULL";
                DataTable dt = DACmgt.RetrieveDataRecords(sql, "mideno");
                 return dt;
             }
@@ -147,8 +147,8 @@ namespace MIDENO.Business.Data
         public DataTable keyword_genEditlKeywordList(MIDENO_Keyword detail)
         {
             string sqlAssignedKeyword;
-            string sqlUnAssignedKeyword;
-            string strUnAssignedKeyword;
+            string sqlActiveKeyword;
+            string strActiveKeyword;
 
             string sql;
 
@@ -156,28 +156,28 @@ namespace MIDENO.Business.Data
             {
                 sqlAssignedKeyword = "select keyword from dbo.MIDENO_Keyword where keyid IN (" + NumberList(Convert.ToString(detail.KeyID)) + ")";
 
-                sqlUnAssignedKeyword = "select keyword from dbo.MIDENO_Keyword where status = 1 AND shortcode = " + Number(detail.ShortCode);
-                strUnAssignedKeyword = "";
+                sqlActiveKeyword = "select keyword from dbo.MIDENO_Keyword where status = 1 AND shortcode = " + Number(detail.ShortCode);
+                strActiveKeyword = "";
 
-                DataTable dtUnAssignedKeyword = DACmgt.RetrieveDataRecords(sqlUnAssignedKeyword, "mideno");
+                DataTable dtActiveKeyword = DACmgt.RetrieveDataRecords(sqlActiveKeyword, "mideno");
 
-                if (dtUnAssignedKeyword.Rows.Count != 0)
+                if (dtActiveKeyword.Rows.Count != 0)
                 {
-                    foreach (DataRow dr in dtUnAssignedKeyword.Rows)
+                    foreach (DataRow dr in dtActiveKeyword.Rows)
                     {
-                        strUnAssignedKeyword += "'" + Escape(dr[0].ToString()) + "',";
+                        strActiveKeyword += "'" + Escape(dr[0].ToString()) + "',";
                     }
 
-                    strUnAssignedKeyword = strUnAssignedKeyword.TrimEnd(',');
+                    strActiveKeyword = strActiveKeyword.TrimEnd(',');
                 }
                 else
                 {
-                    strUnAssignedKeyword = "''";
+                    strActiveKeyword = "''";
                 }
 
 
 
-                sql = sqlAssignedKeyword + @" UNION select distinct a.keyword from KeywordCode a WITH (NOLOCK) INNER JOIN MIDENO_Keyword b WITH (NOLOCK) ON a.ShortCode = b.shortcode AND a.keyword = b.keyword LEFT OUTER JOIN KeywordCode c WITH (NOLOCK) ON a.ShortCode = c.ShortCode AND a.Keyword = c.Keyword AND c.Keyword IN (" + strUnAssignedKeyword + ") where b.status=0 AND a.shortcode=" + Number(detail.ShortCode) + " and c.keyword IS NULL";
+                sql = sqlAssignedKeyword + @" UNION select distinct a.keyword from KeywordCode a WITH (NOLOCK) INNER JOIN MIDENO_Keyword b WITH (NOLOCK) ON a.ShortCode = b.shortcode AND a.keyword = b.keyword LEFT OUTER JOIN KeywordCode c WITH (NOLOCK) ON a.ShortCode = c.ShortCode AND a.Keyword = c.Keyword AND c.Keyword IN (" + strActiveKeyword + ") where b.status=0 AND a.shortcode=" + Number(detail.ShortCode) + " and c.keyword IS NULL";
 
                 DataTable dt = DACmgt.RetrieveDataRecords(sql, "mideno");
                 return dt;
