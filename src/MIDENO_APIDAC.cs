@@ -28,13 +28,13 @@ namespace MIDENO.Business.Data
                 resultReader = dacM.getColumnData(strCmd, "mideno");
                 if (resultReader.Count > 0)
                 {
-                    apiParam.Msisdn = resultReader[0].ToString();
-                    apiParam.MOmsg = resultReader[1].ToString();
-                    apiParam.MOmsg = HttpUtility.UrlEncode(resultReader[1].ToString());
-                    apiParam.MOdate = resultReader[2].ToString();
-                    apiParam.Shortcode = resultReader[3].ToString();
-                    apiParam.MOID = resultReader[6].ToString();
-                    apiParam.TelcoID = resultReader[5].ToString();
+                    apiParam.Msisdn = resultReader[0];
+                    apiParam.MOmsg = resultReader[1];
+                    apiParam.MOmsg = HttpUtility.UrlEncode(resultReader[1]);
+                    apiParam.MOdate = resultReader[2];
+                    apiParam.Shortcode = resultReader[3];
+                    apiParam.MOID = resultReader[6];
+                    apiParam.TelcoID = resultReader[5];
                     rStatus = true;
                 }
             }
@@ -122,7 +122,7 @@ namespace MIDENO.Business.Data
                 if (apiParam.MTmsg != "")
                 {
                     strCmd = " insert into MIDENO_MTLog_Daily(keyid, shortcode,msisdn,telcoid,MTMsg,MTDate,MTPrice,MTID,Status,MOID,FSMOID) values('" + apiParam.KeyID + "','" + SqlLiteral.Escape(apiParam.Shortcode) + "',EncryptByKey(Key_GUID('PasswordFieldSymmetricKey'),'" + SqlLiteral.Escape(apiParam.Msisdn) + "'),'" + SqlLiteral.Escape(apiParam.TelcoID) + "','" + SqlLiteral.Escape(apiParam.MTmsg) + "',  getdate(),'" + SqlLiteral.Escape(apiParam.MTPrice) + "','" + SqlLiteral.Escape(apiParam.MTID) + "','" + SqlLiteral.Escape(apiParam.MTStatus) + "','" + SqlLiteral.Escape(apiParam.MOID) + "','" + SqlLiteral.Escape(apiParam.FSMOID) + "')";
-                    string qServer = System.Configuration.ConfigurationManager.AppSettings.Get("sqlPath");
+                    string qServer = ConfigurationManager.AppSettings.Get("sqlPath");
                     string queueMessage = SQLKey + strCmd;
                     using (System.Messaging.MessageQueue queue = new System.Messaging.MessageQueue(qServer))
                     {
@@ -270,7 +270,7 @@ namespace MIDENO.Business.Data
                  dt = dacM.getColumnData(strCmd, "mideno");
                 if (dt.Count > 0)
                 {
-                   strResult= dt[0].ToString();
+                   strResult= dt[0];
                 }
 
             }
