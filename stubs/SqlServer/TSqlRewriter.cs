@@ -274,9 +274,13 @@ namespace SqlServerStandIn
         /// </summary>
         private static string Literal(string literal)
         {
-            if (literal == "'True'" || literal == "'False'")
+            if (literal == "'True'")
             {
-                return literal == "'True'" ? "1" : "0";
+                return "1";
+            }
+            if (literal == "'False'")
+            {
+                return "0";
             }
             DateTime date;
             if (literal.Length > 1 && DateTime.TryParseExact(literal.Substring(1, literal.Length - 2), DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
